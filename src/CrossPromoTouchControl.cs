@@ -11,11 +11,10 @@ public class CrossPromoTouchControl : MonoBehaviour
     public static bool bChanged;
     
     public GameObject CrossPromoScene;
-    private GameObject AskPlatformScene;
+    public GameObject AskPlatformScene;
    
     public void Start()
     {
-       PlayerPrefs.SetString("Platform", "android");
        TopText = (TextMesh)GameObject.Find("_FEATUREDTEXT").GetComponent(typeof(TextMesh));
        
        if(PlayerPrefs.HasKey("Platform"))

@@ -21,6 +21,7 @@ public static class PromoServer
 
     public static int Start(int port, string catalogue)
     {
+        catalogue = Path.GetFullPath(catalogue);
         var listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
         Task.Run(async () =>
@@ -28,7 +29,7 @@ public static class PromoServer
             while (true)
             {
                 TcpClient client = await listener.AcceptTcpClientAsync();
-                _ = Task.Run(() => Answer(client, Path.GetFullPath(catalogue)));
+                _ = Task.Run(() => Answer(client, catalogue));
             }
         });
         return ((IPEndPoint)listener.LocalEndpoint).Port;

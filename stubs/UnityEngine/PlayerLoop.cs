@@ -59,7 +59,7 @@ namespace UnityEngine
         public static void LoadLevel(int index)
         {
             Record("LoadLevel " + index);
-            foreach (GameObject obj in GameObject.objects.Where(o => o).ToList())
+            foreach (GameObject obj in GameObject.objects.Where(o => o))
                 Object.Destroy(obj);
         }
 
@@ -79,6 +79,7 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.time += Time.deltaTime;
+            List<IEnumerator> waiting = coroutines.ToList();
             List<MonoBehaviour> behaviours = GameObject.objects.Where(o => o).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
             foreach (MonoBehaviour behaviour in behaviours.Where(b => !b.started))
             {
@@ -88,7 +89,7 @@ namespace UnityEngine
             SendMouse();
             foreach (MonoBehaviour behaviour in behaviours.Where(b => b))
                 Send(behaviour, "Update");
-            foreach (IEnumerator routine in coroutines.ToList())
+            foreach (IEnumerator routine in waiting)
             {
                 coroutines.Remove(routine);
                 (routine.Current as WWW)?.Wait();
@@ -115,7 +116,7 @@ namespace UnityEngine
         {
             if (target)
             {
-                foreach (MonoBehaviour behaviour in target.components.OfType<MonoBehaviour>().ToList())
+                foreach (MonoBehaviour behaviour in target.components.OfType<MonoBehaviour>())
                     Send(behaviour, message);
             }
         }

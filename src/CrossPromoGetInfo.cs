@@ -75,10 +75,10 @@ public class CrossPromoGetInfo : MonoBehaviour
         
         StartTimer();
         
-        WWW www = new WWW("http://promo.example/android/unity/apps2.php?market=" + Platform + "&kDisplayName=&KBundleID=&kBundleName=&kDesiredCategory=" + cat + "&identifier=" + getUNIQUEID());
+        WWW www = new WWW("http://promo.example/android/unity/apps2.php?market=" + Platform + "&kDisplayName=&KBundleID=&kBundleName=&kDesiredCategory=" + cat + "&identifier=" + WWW.EscapeURL(getUNIQUEID()));
         yield return www;
         
-        if (www.isDone)
+        if (www.isDone && www.text.Contains("^"))
         {
             string theString = www.text;
             

@@ -158,7 +158,7 @@ public class CrossPromoTouchControl : MonoBehaviour
             
             if(this.gameObject.tag == "ResetPP")
             {
-                if(PlayerPrefs.HasKey("Platform"))
+                if(PlayerPrefs.HasKey("Platform") && !bOnCooldown)
                 {
                     string storedPlatform = PlayerPrefs.GetString("Platform");
                     if(storedPlatform == "android")
@@ -390,7 +390,7 @@ public class CrossPromoTouchControl : MonoBehaviour
                {
                    if(this.gameObject.tag == "ResetPP")
                    {
-                      if(PlayerPrefs.HasKey("Platform"))
+                      if(PlayerPrefs.HasKey("Platform") && !bOnCooldown)
                       {
                           string storedPlatform = PlayerPrefs.GetString("Platform");
                           if(storedPlatform == "android")

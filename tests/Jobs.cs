@@ -101,10 +101,12 @@ public class Jobs
     {
         Start("android");
         Tap("Games");
+        Tap("ResetPP", "touch");
         Tap("ResetPP");
         Assert.Equal("amazon", PlayerPrefs.GetString("Platform"));
         Assert.Equal("Amazon Featured Apps", Header);
         Assert.Equal(new[] { "Amazon Game", "Amazon Face" }, Texts("Title"));
+        Example.Run("wait 1");
         Tap("ResetPP");
         Assert.Equal("android", PlayerPrefs.GetString("Platform"));
         Assert.Equal("Android Featured Apps", Header);
@@ -203,7 +205,7 @@ public class Jobs
         {
             Start("android");
             Assert.Empty(Texts("Title"));
-            Assert.Contains("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", log.ToString());
             Tap("ResetPP");
             Assert.Equal("Amazon Featured Apps", Header);
         }

@@ -38,6 +38,8 @@ namespace UnityEngine
             download = new HttpClient().GetByteArrayAsync(url);
         }
 
+        public static string EscapeURL(string text) => Uri.EscapeDataString(text);
+
         public bool isDone => download.IsCompleted;
 
         byte[] bytes => download.IsCompletedSuccessfully ? download.Result : new byte[0];

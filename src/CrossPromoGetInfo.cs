@@ -82,18 +82,18 @@ public class CrossPromoGetInfo : MonoBehaviour
         {
             string theString = www.text;
             
-            string[] splitString = theString.Split("^"[0]);
+            string[] splitString = theString.Split('^');
                 
-            string[] iconSegments = splitString[0].Split(";"[0]);
+            string[] iconSegments = splitString[0].Split(';');
             
-            string[] iconSplit = splitString[1].Split(";"[0]);
+            string[] iconSplit = splitString[1].Split(';');
             
             StartPosition = new Vector3(-1.043651f, 1.7f, -4.6f);
             numCrossPromo = iconSplit.Length - 1;
             
             for (int i = 0; i < iconSplit.Length - 1; i++)
             {
-                string[] rowSplit = iconSplit[i].Split("|"[0]);
+                string[] rowSplit = iconSplit[i].Split('|');
                 
                 //--PARENT OBJECT
                 Transform NewProm;

@@ -80,9 +80,7 @@ public class CrossPromoGetInfo : MonoBehaviour
         
         if (www.isDone && www.text.Contains("^"))
         {
-            string theString = www.text;
-            
-            string[] splitString = theString.Split('^');
+            string[] splitString = www.text.Split('^');
                 
             string[] iconSegments = splitString[0].Split(';');
             
@@ -96,33 +94,27 @@ public class CrossPromoGetInfo : MonoBehaviour
                 string[] rowSplit = iconSplit[i].Split('|');
                 
                 //--PARENT OBJECT
-                Transform NewProm;
-                
-                NewProm = (Transform)Instantiate(BarPrefab, new Vector3(StartPosition.x, StartPosition.y - StartPosition.y/2.96f * i, StartPosition.z), Quaternion.identity);
+                Transform NewProm = (Transform)Instantiate(BarPrefab, new Vector3(StartPosition.x, StartPosition.y - StartPosition.y/2.96f * i, StartPosition.z), Quaternion.identity);
                 
                 AllPrefabs.Add(NewProm);
                 
                 //--IMAGE
-                Transform IconObj;
-                IconObj = NewProm.transform.Find("Image");
+                Transform IconObj = NewProm.transform.Find("Image");
                 
                 StartCoroutine(LoadImage(IconObj, rowSplit[1]));
                 
                 //--TITLE
-                Transform TitleText;
-                TitleText = NewProm.transform.Find("Title");
+                Transform TitleText = NewProm.transform.Find("Title");
                 TextMesh TitleSetup = TitleText.GetComponent(typeof(TextMesh)) as TextMesh;
                 TitleSetup.text = rowSplit[2];
                 
                 //--DESC
-                Transform DescText;
-                DescText = NewProm.transform.Find("Description");
+                Transform DescText = NewProm.transform.Find("Description");
                 TextMesh DescSetup = DescText.GetComponent(typeof(TextMesh)) as TextMesh;
                 DescSetup.text = rowSplit[3];
                 
                 //--CONTROL
-                Transform BarControl;
-                BarControl = NewProm.transform.Find("AppBar");
+                Transform BarControl = NewProm.transform.Find("AppBar");
                 
                 CrossPromoTouchControl URLScript = BarControl.GetComponent("CrossPromoTouchControl") as CrossPromoTouchControl;
                 if(URLScript)
@@ -179,9 +171,8 @@ public class CrossPromoGetInfo : MonoBehaviour
         {
             if(secondsPassed > 4)
             {
-                float NewSpot = DismissBar.transform.position.y - 0.575f;
                 Vector3 dismissPosition = DismissBar.transform.position;
-                dismissPosition.y = NewSpot;
+                dismissPosition.y -= 0.575f;
                 DismissBar.transform.position = dismissPosition;
                 
                 bShowDismiss = true;
